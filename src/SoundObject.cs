@@ -1,0 +1,53 @@
+namespace LindenmayerTool
+{
+	public class SoundObject
+	{
+		//Base parameters
+		public int Instrument;
+		public float StartTime;
+		public float Duration;
+		public float Pitch;
+		public float Volume;
+		public float ParamC1;
+		public float ParamC2;
+		public float ParamC3;
+
+		public SoundObject()
+		{
+
+		}
+
+		public SoundObject( SoundObject s )
+		{
+			this.Instrument = s.Instrument;
+			this.StartTime = s.StartTime;
+			this.Duration = s.Duration;
+			this.Pitch = s.Pitch;
+			this.Volume = s.Volume;
+			this.ParamC1 = s.ParamC1;
+			this.ParamC2 = s.ParamC2;
+			this.ParamC3 = s.ParamC3;
+		}
+
+		/// <summary>
+		/// Writes one tab-separated score line: instrument numbers are shifted to start at 1, and
+		/// times are divided by 1000, so StartTime 1500 is written as 1.5.
+		/// </summary>
+		public string ToScoreEvent()
+		{
+			string s = "";
+			
+			s += ("i" + ( Instrument + 1 ) + "\t");
+			s += ( StartTime / 1000.0f ) + "\t";
+			s += ( Duration / 1000.0f ) + "\t";
+			s += ( Pitch ) + "\t";
+			s += ( Volume ) + "\t";
+			s += ( ParamC1 ) + "\t";
+			s += ( ParamC2 ) + "\t";
+			s += ( ParamC3 ) + "\t";
+			s += ( "\r\n" );
+
+			return s;
+		}
+	}
+}
