@@ -1,0 +1,63 @@
+using System.IO;
+using System.Linq;
+using LindenmayerTool;
+using SharpGL.SceneGraph;
+using Xunit;
+
+// Every test works on the one shared LSystem.I(), so none may run beside another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LindenmayerTool.Tests
+{
+    public class LSystemTests
+    {
+        private static string WriteLsys(params string[] lines)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "LindenmayerTool.Tests");
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, Path.GetRandomFileName() + ".lsys");
+            File.WriteAllLines(file, lines);
+            return file;
+        }
+
+        // File > Open: LoadFromFile, SetActive, DoAll, as Menu_Click_Open joins them.
+        [Fact]
+        public void Open_GrowsTheSystemThatTheFileDescribes()
+        {
+            string file = WriteLsys(
+                "# a plant",
+                "w: A",
+                "p1: A --> F[+!A]'B",
+                "p2: B (0.5) --> F",
+                "p2: B (0.5) --> FF",
+                "Iterations: 2",
+                "StepSize: 2",
+                "AngleIncrement: 90",
+                "WidthStart: 5",
+                "WidthDecrement: 0.2",
+                "Colour: ff0000, zz, 0000ff");
+
+            LSystem lsys = LSystem.LoadFromFile(file);
+            LSystem.SetActive(lsys);
+            lsys.RndGenSeed = 2;
+            lsys.DoAll();
+
+            Assert.Equal(2, lsys.Rules.Count);
+            Assert.Equal(2, lsys.Rules[1].RHS.Count);
+            Assert.Equal("F[+!F[+!A]'B]'FF", lsys.FinalString);
+
+            var lines = lsys.Geometry.Cast<DrawObject.DO_Line>().ToList();
+            Assert.Equal(new[] { 5f, 4f, 5f, 5f }, lines.Select(l => (float)System.Math.Round(l.Width, 4)));
+            Assert.Equal(-2f, lines[1].P2.X, 4);
+            Assert.Equal(2f, lines[1].P2.Y, 4);
+            Assert.Equal(6f, lines[3].P2.Y, 4);
+            Assert.Equal(new Vertex(1, 0, 0), lines[0].Colour);
+            Assert.Equal(new Vertex(0, 0, 0), lines[2].Colour);   // the bad "zz" entry
+            Assert.Equal(3, lsys.ColourPalette.Count);
+            Assert.Equal(new Vertex(0, 0, 1), lsys.ColourPalette[2]);
+
+            LSystem noColon = LSystem.LoadFromFile(WriteLsys("Iterations 3"));
+            Assert.Equal(10, noColon.Iterations);
+        }
+    }
+}
