@@ -144,8 +144,8 @@ namespace LindenmayerTool
         }
 
         /// <summary>
-        /// The same Sound instance is added to the score, so later changes to it show in entries
-        /// already added.
+        /// A copy of the Sound is added to the score, so later changes to it leave entries already
+        /// added as they were.
         /// </summary>
         public void AdvanceTime(bool isMakingSound)
         {
@@ -153,14 +153,14 @@ namespace LindenmayerTool
 
             // Save sound values before updating in case linger metric is StepStart
             if ((isMakingSound == true) && (sys.NoteStepCreateMetric == LSystem_Musical.NoteStepCreationMetric.StartStep))
-                sys.Score.Add(this.Sound);
+                sys.Score.Add(new SoundObject(this.Sound));
 
             this.ManageTimestamp();
             this.UpdateSoundParams();
 
             // Save sound values after updating in case linger metric is EndStep
             if ((isMakingSound == true) && (sys.NoteStepCreateMetric == LSystem_Musical.NoteStepCreationMetric.EndStep))
-                sys.Score.Add(this.Sound);
+                sys.Score.Add(new SoundObject(this.Sound));
         }
 
         private float ManageTimestamp()
@@ -199,8 +199,8 @@ namespace LindenmayerTool
         }
 
         /// <summary>
-        /// Each value either keeps its turn-based changes or is rebuilt from one coordinate; every
-        /// axis mode uses the pitch default, adjustment and type.
+        /// Each value either keeps its turn-based changes or is rebuilt from one coordinate with its
+        /// own default, adjustment and type.
         /// </summary>
         private void UpdateSoundParams()
         {
@@ -226,13 +226,13 @@ namespace LindenmayerTool
                 case LSystem_Musical.IncrementOrAxis.Increment:
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_X:
-                    this.Sound.Duration = ValueFromAxis(Position.X, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.Duration = ValueFromAxis(Position.X, sys.DurationDefault, sys.DurationAdjustment, sys.DurationAdjustmentType);
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_Y:
-                    this.Sound.Duration = ValueFromAxis(Position.Y, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.Duration = ValueFromAxis(Position.Y, sys.DurationDefault, sys.DurationAdjustment, sys.DurationAdjustmentType);
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_Z:
-                    this.Sound.Duration = ValueFromAxis(Position.Z, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.Duration = ValueFromAxis(Position.Z, sys.DurationDefault, sys.DurationAdjustment, sys.DurationAdjustmentType);
                     break;
             }
 
@@ -241,13 +241,13 @@ namespace LindenmayerTool
                 case LSystem_Musical.IncrementOrAxis.Increment:
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_X:
-                    this.Sound.Volume = ValueFromAxis(Position.X, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.Volume = ValueFromAxis(Position.X, sys.VolumeDefault, sys.VolumeAdjustment, sys.VolumeAdjustmentType);
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_Y:
-                    this.Sound.Volume = ValueFromAxis(Position.Y, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.Volume = ValueFromAxis(Position.Y, sys.VolumeDefault, sys.VolumeAdjustment, sys.VolumeAdjustmentType);
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_Z:
-                    this.Sound.Volume = ValueFromAxis(Position.Z, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.Volume = ValueFromAxis(Position.Z, sys.VolumeDefault, sys.VolumeAdjustment, sys.VolumeAdjustmentType);
                     break;
             }
 
@@ -256,13 +256,13 @@ namespace LindenmayerTool
                 case LSystem_Musical.IncrementOrAxis.Increment:
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_X:
-                    this.Sound.ParamC1 = ValueFromAxis(Position.X, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.ParamC1 = ValueFromAxis(Position.X, sys.ParamC1Default, sys.ParamC1Adjustment, sys.ParamC1AdjustmentType);
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_Y:
-                    this.Sound.ParamC1 = ValueFromAxis(Position.Y, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.ParamC1 = ValueFromAxis(Position.Y, sys.ParamC1Default, sys.ParamC1Adjustment, sys.ParamC1AdjustmentType);
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_Z:
-                    this.Sound.ParamC1 = ValueFromAxis(Position.Z, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.ParamC1 = ValueFromAxis(Position.Z, sys.ParamC1Default, sys.ParamC1Adjustment, sys.ParamC1AdjustmentType);
                     break;
             }
 
@@ -271,13 +271,13 @@ namespace LindenmayerTool
                 case LSystem_Musical.IncrementOrAxis.Increment:
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_X:
-                    this.Sound.ParamC2 = ValueFromAxis(Position.X, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.ParamC2 = ValueFromAxis(Position.X, sys.ParamC2Default, sys.ParamC2Adjustment, sys.ParamC2AdjustmentType);
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_Y:
-                    this.Sound.ParamC2 = ValueFromAxis(Position.Y, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.ParamC2 = ValueFromAxis(Position.Y, sys.ParamC2Default, sys.ParamC2Adjustment, sys.ParamC2AdjustmentType);
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_Z:
-                    this.Sound.ParamC2 = ValueFromAxis(Position.Z, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.ParamC2 = ValueFromAxis(Position.Z, sys.ParamC2Default, sys.ParamC2Adjustment, sys.ParamC2AdjustmentType);
                     break;
             }
 
@@ -286,13 +286,13 @@ namespace LindenmayerTool
                 case LSystem_Musical.IncrementOrAxis.Increment:
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_X:
-                    this.Sound.ParamC3 = ValueFromAxis(Position.X, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.ParamC3 = ValueFromAxis(Position.X, sys.ParamC3Default, sys.ParamC3Adjustment, sys.ParamC3AdjustmentType);
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_Y:
-                    this.Sound.ParamC3 = ValueFromAxis(Position.Y, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.ParamC3 = ValueFromAxis(Position.Y, sys.ParamC3Default, sys.ParamC3Adjustment, sys.ParamC3AdjustmentType);
                     break;
                 case LSystem_Musical.IncrementOrAxis.Coord_Z:
-                    this.Sound.ParamC3 = ValueFromAxis(Position.Z, sys.PitchDefault, sys.PitchAdjustment, sys.PitchAdjustmentType);
+                    this.Sound.ParamC3 = ValueFromAxis(Position.Z, sys.ParamC3Default, sys.ParamC3Adjustment, sys.ParamC3AdjustmentType);
                     break;
             }
         }
