@@ -149,13 +149,14 @@ namespace LindenmayerTool
                             break;
                         case LTurtle.Operation.CutBranch:
                             // Skips ahead to the next branch end token, so everything up to it is
-                            // ignored. With no branch end, nothing is skipped.
+                            // ignored and the branch end itself is carried out next. With no branch
+                            // end, nothing is skipped.
                             int j = i + 1;
                             for (; j < tokenSet.Count; j++)
                             {
                                 if (tokenSet[j].Value[0].Equals((char)LTurtle.Operation.BranchEnd))
                                 {
-                                    i = j;
+                                    i = j - 1;
                                     break;
                                 }
                             }

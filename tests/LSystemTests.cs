@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using LindenmayerTool;
@@ -58,6 +59,50 @@ namespace LindenmayerTool.Tests
 
             LSystem noColon = LSystem.LoadFromFile(WriteLsys("Iterations 3"));
             Assert.Equal(10, noColon.Iterations);
+        }
+
+        // File > Refresh and Random Seed: SeedPrompt stores the text's hash in RndGenSeed (empty
+        // text stores null), then DoAll grows the system again.
+        [Fact]
+        public void Seed_RepeatsStochasticGrowth_AndTheFinalStringIsCached()
+        {
+            LSystem lsys = new LSystem_Musical { Seed = new string('B', 24), Iterations = 1 };
+            lsys.Rules.Add(new ProductionRule("B", "F", 1.0f));
+            lsys.Rules[0].RHS.Add(new Tuple<float, string>(1.0f, "f"));
+            LSystem.SetActive(lsys);
+
+            lsys.RndGenSeed = "a seed".GetHashCode();
+            lsys.DoAll();
+            string first = lsys.FinalString;
+            Assert.Contains("F", first);
+            Assert.Contains("f", first);
+            lsys.DoAll();
+            Assert.Equal(first, lsys.FinalString);
+
+            lsys.RndGenSeed = null;
+            lsys.DoAll();
+            Assert.NotEqual(first, lsys.FinalString);
+
+            lsys.Seed = "F";
+            Assert.NotEqual("F", lsys.GetFinalItteration());
+            Assert.Equal("F", lsys.GetFinalItteration(false));
+        }
+
+        // File > Axis Wrap: ApplyWrap sets RingAdjustment from the figure's height and grows it
+        // again; answering No on Close runs UnApplyWrap.
+        [Fact]
+        public void AxisWrap_BendsTheFigureOutOfItsPlane_AndUnwrapFlattensIt()
+        {
+            LSystem lsys = new LSystem_Musical { Seed = "FFFF+FF", Iterations = 0, StepSize = 3, RotationAngle = 90 };
+            LSystem.SetActive(lsys);
+
+            lsys.RingAdjustment = 360.0f / 12;   // height 12, overlap 100%
+            lsys.DoAll();
+            Assert.Contains(lsys.Geometry.Cast<DrawObject.DO_Line>(), l => Math.Abs(l.P2.Z) > 1);
+
+            lsys.UnApplyWrap();
+            Assert.Null(lsys.RingAdjustment);
+            Assert.All(lsys.Geometry.Cast<DrawObject.DO_Line>(), l => Assert.Equal(0, l.P2.Z, 4));
         }
     }
 }
