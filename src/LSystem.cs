@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using SharpGL.SceneGraph;
 using SharpGL;
 using System.IO;
+using System.Globalization;
 
 namespace LindenmayerTool
 {
@@ -134,12 +135,13 @@ namespace LindenmayerTool
 		}
 
 		/// <summary>
-		/// Geometry and the turtle are reset on each call, but TurtleStack is not cleared, so
-		/// unmatched branch starts carry over into the next call.
+		/// Geometry, the turtle and TurtleStack are reset on each call, so unmatched branch starts
+		/// do not carry over into the next call.
 		/// </summary>
 		public virtual void Do( string str )
 		{
 			Geometry.Clear();
+			TurtleStack.Clear();
 			Turtle = new LTurtle();
 			Turtle.SegmentDiameter = SegmentWidthInitial;
 
@@ -171,11 +173,11 @@ namespace LindenmayerTool
 		                    break;
 
 		                case LTurtle.Operation.CutBranch:
-		                    //Fast forward past the branch end
+		                    //Fast forward to the branch end, which is carried out next
 		                    int brachCloseIdx = (mci + 1);
-		                    for ( ; mci < str.Length; mci++ ) {
-		                        if ( str[brachCloseIdx].Equals( LTurtle.Operation.BranchEnd ) ) {
-		                            mci = brachCloseIdx;
+		                    for ( ; brachCloseIdx < mc.Count; brachCloseIdx++ ) {
+		                        if ( mc[brachCloseIdx].Value[0].Equals( (char)LTurtle.Operation.BranchEnd ) ) {
+		                            mci = brachCloseIdx - 1;
 		                            break;
 		                        }
 		                    }
@@ -246,28 +248,28 @@ namespace LindenmayerTool
 				//StepSize	value
 				else if ( sTrim.StartsWith( "StepSize" ) ) {
 					try {
-						float.TryParse( sTrim.Split( ":".ToCharArray() ).Skip( 1 ).FirstOrDefault().Trim(), out l.StepSize );
+						float.TryParse( sTrim.Split( ":".ToCharArray() ).Skip( 1 ).FirstOrDefault().Trim(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out l.StepSize );
 					}
 					catch ( Exception ex ) { Console.WriteLine( "Error: " + ex.ToString() ); }
 				}
 				//AngleIncrement	value
 				else if ( sTrim.StartsWith( "AngleIncrement" ) ) {
 					try {
-						float.TryParse( sTrim.Split( ":".ToCharArray() ).Skip( 1 ).FirstOrDefault().Trim(), out l.RotationAngle );
+						float.TryParse( sTrim.Split( ":".ToCharArray() ).Skip( 1 ).FirstOrDefault().Trim(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out l.RotationAngle );
 					}
 					catch ( Exception ex ) { Console.WriteLine( "Error: " + ex.ToString() ); }
 				}
 				//WidthStart	value
 				else if ( sTrim.StartsWith( "WidthStart" ) ) {
 					try {
-						float.TryParse( sTrim.Split( ":".ToCharArray() ).Skip( 1 ).FirstOrDefault().Trim(), out l.SegmentWidthInitial );
+						float.TryParse( sTrim.Split( ":".ToCharArray() ).Skip( 1 ).FirstOrDefault().Trim(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out l.SegmentWidthInitial );
 					}
 					catch ( Exception ex ) { Console.WriteLine( "Error: " + ex.ToString() ); }
 				}
 				//WidthDecrement	value
 				else if ( sTrim.StartsWith( "WidthDecrement" ) ) {
 					try {
-						float.TryParse( sTrim.Split( ":".ToCharArray() ).Skip( 1 ).FirstOrDefault().Trim(), out l.SegmentWidthDecrement );
+						float.TryParse( sTrim.Split( ":".ToCharArray() ).Skip( 1 ).FirstOrDefault().Trim(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out l.SegmentWidthDecrement );
 					}
 					catch ( Exception ex ) { Console.WriteLine( "Error: " + ex.ToString() ); }
 				}
@@ -276,7 +278,7 @@ namespace LindenmayerTool
 					if ( !isOverribingColours )
 						l.ColourPalette.Clear();
 					isOverribingColours = true;
-					string value = sTrim.Split( ":".ToCharArray() ).Skip( 1 ).FirstOrDefault().Trim();
+					string value = ( sTrim.Split( ":".ToCharArray() ).Skip( 1 ).FirstOrDefault() ?? "" ).Trim();
 					string[] rgbs = value.Split( ",".ToCharArray() );
 					foreach ( string cstr in rgbs ) {
 						UInt32 colour = 0;
@@ -314,7 +316,7 @@ namespace LindenmayerTool
 					float probability = 1.0f;
 					if ( mcTokens.Success ) {
 						try {
-							float.TryParse( mcTokens.Groups[1].Value.Trim(), out probability );
+							float.TryParse( mcTokens.Groups[1].Value.Trim(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out probability );
 						}
 						catch ( Exception ex ) { Console.WriteLine( "Error: " + ex.ToString() ); }
 						// The probability text is folded into the arrow, so "C(0.8) --> FC"

@@ -89,13 +89,14 @@ namespace LindenmayerTool
 
         #region Public Functions (b/c overrides)
         /// <summary>
-        /// Rebuilds geometry and score from scratch; both are cleared first so repeated runs do not
-        /// pile up.
+        /// Rebuilds geometry and score from scratch; both, and the branch stack, are cleared first so
+        /// repeated runs do not pile up.
         /// </summary>
         public override void Do(String str)
         {
             this.Geometry.Clear();
             this.Score.Clear();
+            this.TurtleStack.Clear();
 
             // Musical options are read from the active system, which is assumed to be musical;
             // otherwise this cast throws.

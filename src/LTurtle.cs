@@ -200,7 +200,7 @@ namespace LindenmayerTool
             // Rodrigues-style rotation of point about axis by angle in radians; axis is taken to
             // be of unit length.
             res.X = (float)(axis.X * dot + point.X * Math.Cos(angle) + (-axis.Z * point.Y + axis.Y * point.Z) * Math.Sin(angle));
-            res.Y = (float)(axis.Y * dot + point.Y * Math.Cos(angle) + (axis.Z * point.X + axis.X * point.Z) * Math.Sin(angle));
+            res.Y = (float)(axis.Y * dot + point.Y * Math.Cos(angle) + (axis.Z * point.X - axis.X * point.Z) * Math.Sin(angle));
             res.Z = (float)(axis.Z * dot + point.Z * Math.Cos(angle) + (-axis.Y * point.X + axis.X * point.Y) * Math.Sin(angle));
 
             return res;

@@ -19,8 +19,10 @@ namespace LindenmayerTool
         public LTurtle_Musical(LTurtle_Musical t)
             : base(t)
         {
-            // The sound is copied so a branch can change its notes without touching the parent's.
+            // The sound is copied so a branch can change its notes without touching the parent's;
+            // the pitch direction carries on as the parent left it.
             this.Sound = new SoundObject(t.Sound);
+            this.isPitchAdjustPositive = t.isPitchAdjustPositive;
         }
 
         public void DoSound(Operation op) 

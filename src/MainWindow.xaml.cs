@@ -95,9 +95,9 @@ namespace LindenmayerTool
             Renderer.Clear(OpenGL.GL_COLOR_BUFFER_BIT | OpenGL.GL_DEPTH_BUFFER_BIT);
             Renderer.LoadIdentity();
 
-            // The vertical extent scales with Aspect; for example, Aspect 1.5 gives a vertical
-            // range of -300 to 300 against 400 units of width.
-            Renderer.Ortho(-200, 200, -200 * Aspect, 200 * Aspect, 1, -100);
+            // The vertical extent is divided by Aspect; for example, Aspect 1.5 gives a vertical
+            // range of about -133 to 133 against 400 units of width.
+            Renderer.Ortho(-200, 200, -200 / Aspect, 200 / Aspect, 1, -100);
             // The camera offset is applied negatively, so panning moves the view, not the model.
             Renderer.Translate(-ViewTranslation.X, -ViewTranslation.Y, -ViewTranslation.Z);
 
@@ -228,7 +228,8 @@ namespace LindenmayerTool
             player.Stop();
             player.Dispose();
 
-            CreateWavefile();
+            if (!CreateWavefile())
+                return;
 
             string TempPath = GetTempPath();
             string WavFile = System.IO.Path.Combine(TempPath, "out.wav");
@@ -261,6 +262,8 @@ namespace LindenmayerTool
 
             ScoExporter SCO = new ScoExporter();
             SCO.Export(LSystem.I(), ScoreFile);
+            // The wav of an earlier playback goes first, so a failed run leaves none to play.
+            File.Delete(WavFile);
 
             string CsoundArgs = "-d -W";
             // Paths are quoted so spaces in them survive as single arguments.

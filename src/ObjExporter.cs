@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
+using System.Globalization;
 
 namespace LindenmayerTool
 {
@@ -108,7 +109,7 @@ namespace LindenmayerTool
 
 		private string Def_Vertex( SharpGL.SceneGraph.Vertex v )
 		{
-			return "v " + v.X + " " + v.Y + " " + v.Z + Environment.NewLine;
+			return "v " + v.X.ToString( CultureInfo.InvariantCulture ) + " " + v.Y.ToString( CultureInfo.InvariantCulture ) + " " + v.Z.ToString( CultureInfo.InvariantCulture ) + Environment.NewLine;
 		}
 
 		private string Def_Face( int[] vs )
@@ -120,18 +121,21 @@ namespace LindenmayerTool
 		}
 
 		/// <summary>
-		/// Rotates the arm (extension, 0, 0) about the unit axis by angle, given in radians.
+		/// Rotates an arm of length extension, square to the unit axis, about the axis by angle,
+		/// given in radians.
 		/// </summary>
 		private SharpGL.SceneGraph.Vertex RotationOffsetAboutAxis( SharpGL.SceneGraph.Vertex axis, float extension, float angle )
 		{
-			//Assumption
-			SharpGL.SceneGraph.Vertex arm = new SharpGL.SceneGraph.Vertex( extension, 0, 0 );
+			//The axis crossed with X, or with Y where the axis runs near X
+			SharpGL.SceneGraph.Vertex arm = ( Math.Abs( axis.X ) < 0.9f ) ? new SharpGL.SceneGraph.Vertex( 0, axis.Z, -axis.Y ) : new SharpGL.SceneGraph.Vertex( -axis.Z, 0, axis.X );
+			arm.UnitLength();
+			arm = arm * extension;
 
 			//Vertices are actually vectors :)
 			SharpGL.SceneGraph.Vertex rotatedOffset = new SharpGL.SceneGraph.Vertex();
 			double dt = ( axis.X * arm.X + axis.Y * arm.Y + axis.Z * arm.Z ) * ( 1 - Math.Cos( angle ) );
 			rotatedOffset.X = (float)( axis.X * ( dt ) + arm.X * Math.Cos( angle ) + ( -axis.Z * arm.Y + axis.Y * arm.Z ) * Math.Sin( angle ) );
-			rotatedOffset.Y = (float)( axis.Y * ( dt ) + arm.Y * Math.Cos( angle ) + ( axis.Z * arm.X + axis.X * arm.Z ) * Math.Sin( angle ) );
+			rotatedOffset.Y = (float)( axis.Y * ( dt ) + arm.Y * Math.Cos( angle ) + ( axis.Z * arm.X - axis.X * arm.Z ) * Math.Sin( angle ) );
 			rotatedOffset.Z = (float)( axis.Z * ( dt ) + arm.Z * Math.Cos( angle ) + ( -axis.Y * arm.X + axis.X * arm.Y ) * Math.Sin( angle ) );
 
 			return rotatedOffset;
@@ -142,7 +146,7 @@ namespace LindenmayerTool
 			StringBuilder sb = new StringBuilder();
 
 			//Segment Plane normal
-			SharpGL.SceneGraph.Vertex planeNormal = new SharpGL.SceneGraph.Vertex( Math.Abs( l.P2.X - l.P1.X ), Math.Abs( l.P2.Y - l.P1.Y ), Math.Abs( l.P2.Z - l.P1.Z ) );
+			SharpGL.SceneGraph.Vertex planeNormal = new SharpGL.SceneGraph.Vertex( l.P2.X - l.P1.X, l.P2.Y - l.P1.Y, l.P2.Z - l.P1.Z );
 			planeNormal.UnitLength();
 
 			// There are 2 vertices per side, one ring at each end: with 3 faces that is 4 + 2 = 6

@@ -31,9 +31,9 @@ namespace LindenmayerTool
 				ScoPrefixContent += File.ReadAllText( MusicMenu.CS_Sco_Prefix_File );
 			ScoPrefixContent += GenerateScoFile( lsys );
 
-			// GetDirectoryName returns an empty string for a bare file name, and Directory.Exists
-			// on that is false.
-			string fileFolder = Path.GetDirectoryName( filename );
+			// The full path gives a bare file name the working folder, since GetDirectoryName
+			// returns an empty string for it and CreateDirectory rejects that.
+			string fileFolder = Path.GetDirectoryName( Path.GetFullPath( filename ) );
 			if ( !Directory.Exists( fileFolder ) )
 				Directory.CreateDirectory( fileFolder );
 			

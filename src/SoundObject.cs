@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace LindenmayerTool
 {
 	public class SoundObject
@@ -31,20 +33,21 @@ namespace LindenmayerTool
 
 		/// <summary>
 		/// Writes one tab-separated score line: instrument numbers are shifted to start at 1, and
-		/// times are divided by 1000, so StartTime 1500 is written as 1.5.
+		/// times are divided by 1000, so StartTime 1500 is written as 1.5, with a point under any
+		/// culture.
 		/// </summary>
 		public string ToScoreEvent()
 		{
 			string s = "";
 			
 			s += ("i" + ( Instrument + 1 ) + "\t");
-			s += ( StartTime / 1000.0f ) + "\t";
-			s += ( Duration / 1000.0f ) + "\t";
-			s += ( Pitch ) + "\t";
-			s += ( Volume ) + "\t";
-			s += ( ParamC1 ) + "\t";
-			s += ( ParamC2 ) + "\t";
-			s += ( ParamC3 ) + "\t";
+			s += ( StartTime / 1000.0f ).ToString( CultureInfo.InvariantCulture ) + "\t";
+			s += ( Duration / 1000.0f ).ToString( CultureInfo.InvariantCulture ) + "\t";
+			s += ( Pitch ).ToString( CultureInfo.InvariantCulture ) + "\t";
+			s += ( Volume ).ToString( CultureInfo.InvariantCulture ) + "\t";
+			s += ( ParamC1 ).ToString( CultureInfo.InvariantCulture ) + "\t";
+			s += ( ParamC2 ).ToString( CultureInfo.InvariantCulture ) + "\t";
+			s += ( ParamC3 ).ToString( CultureInfo.InvariantCulture ) + "\t";
 			s += ( "\r\n" );
 
 			return s;

@@ -26,9 +26,11 @@ namespace LindenmayerTool {
 
         private void Button_Click_Apply(object sender, RoutedEventArgs e) {
             var text = SeedBox.Text;
-            // Any non-empty text becomes a seed through its hash, so the same text repeats the
-            // same random results; empty text clears the seed.
-            LSystem.I().RndGenSeed = (string.IsNullOrEmpty(text)) ? (int?)null : text.GetHashCode();
+            // A number is the seed itself, so the seed shown on reopening applies unchanged; other
+            // non-empty text becomes a seed through its hash, so the same text repeats the same
+            // random results; empty text clears the seed.
+            int number;
+            LSystem.I().RndGenSeed = (string.IsNullOrEmpty(text)) ? (int?)null : int.TryParse(text, out number) ? number : text.GetHashCode();
             this.Close();
             // Regeneration runs after closing so it uses the seed just stored.
             LSystem.I().DoAll();

@@ -10,6 +10,18 @@ using Xunit;
 
 namespace LindenmayerTool.Tests
 {
+    internal static class Culture
+    {
+        public static void German(Action action)
+        {
+            var thread = System.Threading.Thread.CurrentThread;
+            var old = thread.CurrentCulture;
+            thread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { action(); }
+            finally { thread.CurrentCulture = old; }
+        }
+    }
+
     public class LSystemTests
     {
         private static string WriteLsys(params string[] lines)
@@ -38,7 +50,9 @@ namespace LindenmayerTool.Tests
                 "WidthDecrement: 0.2",
                 "Colour: ff0000, zz, 0000ff");
 
-            LSystem lsys = LSystem.LoadFromFile(file);
+            // The file's numbers are read the same under a culture that writes 0,5.
+            LSystem lsys = null;
+            Culture.German(() => lsys = LSystem.LoadFromFile(file));
             LSystem.SetActive(lsys);
             lsys.RndGenSeed = 2;
             lsys.DoAll();
@@ -61,8 +75,8 @@ namespace LindenmayerTool.Tests
             Assert.Equal(10, noColon.Iterations);
         }
 
-        // File > Refresh and Random Seed: SeedPrompt stores the text's hash in RndGenSeed (empty
-        // text stores null), then DoAll grows the system again.
+        // File > Refresh and Random Seed: SeedPrompt stores the number typed, or the text's hash,
+        // in RndGenSeed (empty text stores null), then DoAll grows the system again.
         [Fact]
         public void Seed_RepeatsStochasticGrowth_AndTheFinalStringIsCached()
         {

@@ -27,13 +27,17 @@ namespace LindenmayerTool.Tests
             Assert.Equal(new float[] { 400, 400, 440, 400 }, sys.Score.Select(s => (float)System.Math.Round(s.Duration, 3)));
             // Each segment is highlighted while its own note sounds.
             Assert.Equal(sys.Score.Select(s => (int)s.StartTime), sys.Geometry.Select(g => g.DrawTime));
-            Assert.StartsWith("i2\t0.6\t0.44\t60\t10000\t", sys.Score[2].ToScoreEvent());
+            Culture.German(() => Assert.StartsWith("i2\t0.6\t0.44\t60\t10000\t", sys.Score[2].ToScoreEvent()));
 
             sys.NoteStepCreateMetric = LSystem_Musical.NoteStepCreationMetric.EndStep;
             sys.Do(sys.GetFinalItteration(false));
 
             Assert.Equal(new float[] { 300, 600, 900, 900 }, sys.Score.Select(s => s.StartTime));
             Assert.Equal(new float[] { 60, 61, 60, 61 }, sys.Score.Select(s => s.Pitch));
+
+            // After |, turns change pitch the other way, in later steps and in branches too.
+            sys.Do("|+F[+F]+F");
+            Assert.Equal(new float[] { 59, 58, 58 }, sys.Score.Select(s => s.Pitch));
         }
 
         [Fact]

@@ -35,6 +35,14 @@ namespace LindenmayerTool.Tests
             Assert.Equal(3, lines.Count);
             AssertAt(0, 3, lines[2].P1);
             AssertAt(0, 6, lines[2].P2);
+
+            // The plain LSystem's own Do keeps the same rule, and a cut at the very end is harmless.
+            LSystem plain = new LSystem { StepSize = 3, RotationAngle = 90 };
+            LSystem.SetActive(plain);
+            plain.Do("F[+F%F]F%");
+            lines = plain.Geometry.Cast<DrawObject.DO_Line>().ToList();
+            Assert.Equal(3, lines.Count);
+            AssertAt(0, 6, lines[2].P2);
         }
 
         [Fact]
