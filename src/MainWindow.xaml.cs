@@ -228,8 +228,7 @@ namespace LindenmayerTool
             player.Stop();
             player.Dispose();
 
-            if (!CreateWavefile())
-                return;
+            CreateWavefile();
 
             string TempPath = GetTempPath();
             string WavFile = System.IO.Path.Combine(TempPath, "out.wav");
