@@ -63,36 +63,36 @@ namespace LindenmayerTool
         public void GetFileDefaults()
         {
             /// Find example orchestra and csound score prefix files in various possible locations.
-            string field0 = System.Environment.CurrentDirectory;
-            string field1 = "Example_Orchestra1.orc";
-            string field2 = "Example_ScorePrefix.sco";
+            string workingDir = System.Environment.CurrentDirectory;
+            string orchestraName = "Example_Orchestra1.orc";
+            string scorePrefixName = "Example_ScorePrefix.sco";
             // Repeating this prefix climbs one more directory level each time.
-            string field3 = ".." + System.IO.Path.DirectorySeparatorChar;
-            string field4 = "Examples" + System.IO.Path.DirectorySeparatorChar + "Sound";
+            string parentDir = ".." + System.IO.Path.DirectorySeparatorChar;
+            string examplesDir = "Examples" + System.IO.Path.DirectorySeparatorChar + "Sound";
 
-            string[] paths1 = new string[]
+            string[] orchestraPaths = new string[]
             {
-                System.IO.Path.Combine(field0, field4, field1),
-                System.IO.Path.Combine(field0, field3+field4, field1),
-                System.IO.Path.Combine(field0, field3+field3+field4, field1),
-                System.IO.Path.Combine(field0, field3+field3+field3+field4, field1)
+                System.IO.Path.Combine(workingDir, examplesDir, orchestraName),
+                System.IO.Path.Combine(workingDir, parentDir+examplesDir, orchestraName),
+                System.IO.Path.Combine(workingDir, parentDir+parentDir+examplesDir, orchestraName),
+                System.IO.Path.Combine(workingDir, parentDir+parentDir+parentDir+examplesDir, orchestraName)
             };
-            string[] paths2 = new string[]
+            string[] scorePrefixPaths = new string[]
             {
-                System.IO.Path.Combine(field0, field4, field2),
-                System.IO.Path.Combine(field0, field3+field4, field2),
-                System.IO.Path.Combine(field0, field3+field3+field4, field2),
-                System.IO.Path.Combine(field0, field3+field3+field3+field4, field2)
+                System.IO.Path.Combine(workingDir, examplesDir, scorePrefixName),
+                System.IO.Path.Combine(workingDir, parentDir+examplesDir, scorePrefixName),
+                System.IO.Path.Combine(workingDir, parentDir+parentDir+examplesDir, scorePrefixName),
+                System.IO.Path.Combine(workingDir, parentDir+parentDir+parentDir+examplesDir, scorePrefixName)
             };
 
-            foreach (string p in paths1)
+            foreach (string p in orchestraPaths)
             {
                 // The break keeps the nearest match, so a copy further up the tree is ignored. If
                 // none exists, the pattern already held is left in place.
                 if (System.IO.File.Exists(p)) { CS_Orc_File = System.IO.Path.GetFullPath(p); break;  }
             }
 
-            foreach (string p in paths2) 
+            foreach (string p in scorePrefixPaths) 
             {
                 if (System.IO.File.Exists(p)) { CS_Sco_Prefix_File = System.IO.Path.GetFullPath(p); break; }
             }
@@ -109,10 +109,8 @@ namespace LindenmayerTool
             // the handlers cast SelectedItem back to read Value.
             LSystem_Musical L = (LSystem_Musical)LSystem.I();
 
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.TimeMetric>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.TimeMetric>())
             {
-                var item = (ValueDescription)item1;
-
                 this.TimingOption.Items.Add(item); 
                 
                 if (L.TimingMetric == (LSystem_Musical.TimeMetric)item.Value)
@@ -120,10 +118,8 @@ namespace LindenmayerTool
             }
 
 
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.NoteStepCreationMetric>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.NoteStepCreationMetric>())
             {
-                var item = (ValueDescription)item1;
-
                 this.NoteCreateTimeOption.Items.Add(item);
 
                 if (L.NoteStepCreateMetric == (LSystem_Musical.NoteStepCreationMetric)item.Value)
@@ -131,10 +127,8 @@ namespace LindenmayerTool
             }
 
 
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.AdjustmentType>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.AdjustmentType>())
             {
-                var item = (ValueDescription)item1;
-
                 this.PitchAdjustType.Items.Add(item);
 
                 if (L.PitchAdjustmentType == (LSystem_Musical.AdjustmentType)item.Value)
@@ -143,50 +137,40 @@ namespace LindenmayerTool
 
             // The same AdjustmentType list is built anew for duration, volume and the three
             // parameters.
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.AdjustmentType>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.AdjustmentType>())
             {
-                var item = (ValueDescription)item1;
-
                 this.DurationAdjustType.Items.Add(item);
 
                 if (L.DurationAdjustmentType == (LSystem_Musical.AdjustmentType)item.Value)
                     this.DurationAdjustType.SelectedItem = item;
             }
 
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.AdjustmentType>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.AdjustmentType>())
             {
-                var item = (ValueDescription)item1;
-
                 this.VolumeAdjustType.Items.Add(item);
 
                 if (L.VolumeAdjustmentType == (LSystem_Musical.AdjustmentType)item.Value)
                     this.VolumeAdjustType.SelectedItem = item;
             }
 
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.AdjustmentType>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.AdjustmentType>())
             {
-                var item = (ValueDescription)item1;
-
                 this.Param1AdjustType.Items.Add(item);
 
                 if (L.ParamC1AdjustmentType == (LSystem_Musical.AdjustmentType)item.Value)
                     this.Param1AdjustType.SelectedItem = item;
             }
 
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.AdjustmentType>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.AdjustmentType>())
             {
-                var item = (ValueDescription)item1;
-
                 this.Param2AdjustType.Items.Add(item);
 
                 if (L.ParamC2AdjustmentType == (LSystem_Musical.AdjustmentType)item.Value)
                     this.Param2AdjustType.SelectedItem = item;
             }
 
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.AdjustmentType>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.AdjustmentType>())
             {
-                var item = (ValueDescription)item1;
-
                 this.Param3AdjustType.Items.Add(item);
 
                 if (L.ParamC3AdjustmentType == (LSystem_Musical.AdjustmentType)item.Value)
@@ -194,60 +178,48 @@ namespace LindenmayerTool
             }
 
             // The IncrementOrAxis list is built anew for each source combo.
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.IncrementOrAxis>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.IncrementOrAxis>())
             {
-                var item = (ValueDescription)item1;
-
                 this.PitchSource.Items.Add(item);
 
                 if (L.PitchDeterminationType == (LSystem_Musical.IncrementOrAxis)item.Value)
                     this.PitchSource.SelectedItem = item;
             }
 
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.IncrementOrAxis>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.IncrementOrAxis>())
             {
-                var item = (ValueDescription)item1;
-
                 this.DurationSource.Items.Add(item);
 
                 if (L.DurationDeterminationType == (LSystem_Musical.IncrementOrAxis)item.Value)
                     this.DurationSource.SelectedItem = item;
             }
 
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.IncrementOrAxis>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.IncrementOrAxis>())
             {
-                var item = (ValueDescription)item1;
-
                 this.VolumeSource.Items.Add(item);
 
                 if (L.VolumeDeterminationType == (LSystem_Musical.IncrementOrAxis)item.Value)
                     this.VolumeSource.SelectedItem = item;
             }
 
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.IncrementOrAxis>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.IncrementOrAxis>())
             {
-                var item = (ValueDescription)item1;
-
                 this.Param1Source.Items.Add(item);
 
                 if (L.ParamC1DeterminationType == (LSystem_Musical.IncrementOrAxis)item.Value)
                     this.Param1Source.SelectedItem = item;
             }
 
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.IncrementOrAxis>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.IncrementOrAxis>())
             {
-                var item = (ValueDescription)item1;
-
                 this.Param2Source.Items.Add(item);
 
                 if (L.ParamC2DeterminationType == (LSystem_Musical.IncrementOrAxis)item.Value)
                     this.Param2Source.SelectedItem = item;
             }
 
-            foreach (var item1 in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.IncrementOrAxis>())
+            foreach (var item in EnumHelper.GetAllValuesAndDescriptions<LSystem_Musical.IncrementOrAxis>())
             {
-                var item = (ValueDescription)item1;
-
                 this.Param3Source.Items.Add(item);
 
                 if (L.ParamC3DeterminationType == (LSystem_Musical.IncrementOrAxis)item.Value)
