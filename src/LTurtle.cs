@@ -211,35 +211,35 @@ namespace LindenmayerTool
         /// </summary>
         protected void Turn(float rotation, char turnDir)
         {
-            float degree_rotation = (float)(((double)rotation * Math.PI) / 180.0);
+            float radian_rotation = (float)((rotation * Math.PI) / 180.0);
 
-            // theta_x := theta_y := theta_z := degree_rotation
+            // theta_x := theta_y := theta_z := radian_rotation
             Matrix rotmat = new Matrix(3, 3);
 
             // H, L and U pick rotation about the x, y and z axes; any other letter leaves rotmat
             // all zeros.
             switch (turnDir)
             {
-                case 'H':    // theta_x := degree_rotation
+                case 'H':    // theta_x := radian_rotation
 
                     rotmat = new Matrix(new double[3,3] {{1.0,   0.0,                                   0.0},
-                                                         {0.0,   (float)Math.Cos(degree_rotation),     -(float)Math.Sin(degree_rotation)  },
-                                                         {0.0,   (float)Math.Sin(degree_rotation),     (float)Math.Cos(degree_rotation)}});
+                                                         {0.0,   (float)Math.Cos(radian_rotation),     -(float)Math.Sin(radian_rotation)  },
+                                                         {0.0,   (float)Math.Sin(radian_rotation),     (float)Math.Cos(radian_rotation)}});
 
                     break;
 
-                case 'L':    // theta_y := degree_rotation
+                case 'L':    // theta_y := radian_rotation
 
-                    rotmat = new Matrix(new double[3,3] {{(float)Math.Cos(degree_rotation),     0.0,     (float)-Math.Sin(degree_rotation)},
+                    rotmat = new Matrix(new double[3,3] {{(float)Math.Cos(radian_rotation),     0.0,     (float)-Math.Sin(radian_rotation)},
                                                          {0.0,                                  1.0,     0.0},
-                                                         {(float)Math.Sin(degree_rotation),     0.0,     (float)Math.Cos(degree_rotation)}});
+                                                         {(float)Math.Sin(radian_rotation),     0.0,     (float)Math.Cos(radian_rotation)}});
 
                     break;
 
-                case 'U':    // theta_z := degree_rotation
+                case 'U':    // theta_z := radian_rotation
 
-                    rotmat = new Matrix(new double[3,3] {{(float)Math.Cos(degree_rotation),    (float)Math.Sin(degree_rotation),  0.0},
-                                                         {-(float)Math.Sin(degree_rotation),   (float)Math.Cos(degree_rotation),  0.0},
+                    rotmat = new Matrix(new double[3,3] {{(float)Math.Cos(radian_rotation),    (float)Math.Sin(radian_rotation),  0.0},
+                                                         {-(float)Math.Sin(radian_rotation),   (float)Math.Cos(radian_rotation),  0.0},
                                                          {0.0,                                 0.0,                               1.0}});
 
                     break;
