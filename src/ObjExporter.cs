@@ -156,7 +156,7 @@ namespace LindenmayerTool
 			int vertsPerRing = VerticeQTY / 2;	//Maths.
 
 			// Converts 360/SegmentFaces degrees to radians; 3 faces gives about 2.094.
-			float segmentRadianRotation = (float)( ( (float)360 / (float)SegmentFaces ) * 0.017453292519943295 );
+			float segmentRadianRotation = (float)( ( 360.0f / SegmentFaces ) * ( Math.PI / 180.0 ) );
 
 			SharpGL.SceneGraph.Vertex[] Verts = new SharpGL.SceneGraph.Vertex[VerticeQTY];
 			for ( int i = 0; i < vertsPerRing; i++ ) {
@@ -223,9 +223,7 @@ namespace LindenmayerTool
 
 		public void Export( LSystem lsys, string filename )
 		{
-			string ObjFileContent = "";
-			ObjFileContent += GenerateObjFile( lsys );
-			File.WriteAllText( filename, ObjFileContent );
+			File.WriteAllText( filename, GenerateObjFile( lsys ) );
 		}
 	}
 }
