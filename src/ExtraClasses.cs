@@ -54,15 +54,15 @@ namespace LindenmayerTool
 
             var memInfo = enumType.GetField(eValue.ToString());
 
-            var enumValuesAsString = memInfo.GetCustomAttributes(typeof(DescriptionAttribute), false);
+            var descriptionAttributes = memInfo.GetCustomAttributes(typeof(DescriptionAttribute), false);
 
-            if (!enumValuesAsString.Any())
+            if (!descriptionAttributes.Any())
             {
                 var textInfo = CultureInfo.CurrentCulture.TextInfo;
                 return textInfo.ToTitleCase(textInfo.ToLower(eValue.ToString().Replace("_", " ")));
             }
             else
-                return ((DescriptionAttribute)enumValuesAsString.First()).Description;
+                return ((DescriptionAttribute)descriptionAttributes.First()).Description;
         }
 
 

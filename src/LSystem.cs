@@ -92,7 +92,7 @@ namespace LindenmayerTool
 				if ( rule == null )
 					sb.Append( m.Value );
 				else
-					sb.Append( rule.getReplacement( m.Value.ToString() ) );
+					sb.Append( rule.getReplacement( m.Value ) );
 			}
 
 			return sb.ToString();
@@ -356,11 +356,11 @@ namespace LindenmayerTool
 				if ( l.P1.Y > maxVal ) maxVal = l.P1.Y;
 				if ( l.P2.Y > maxVal ) maxVal = l.P2.Y;
 			}
-			float l0Length = (float)( maxVal - minVal );
+			float yExtent = maxVal - minVal;
 			// The ring spans the Y extent of the geometry: a height of 180 gives 2 degrees per
 			// unit, and overlap 100 leaves that unchanged. Flat geometry gives a height of 0 and a
 			// non-finite adjustment.
-			double totalAngle = 360.0 / l0Length;
+			double totalAngle = 360.0 / yExtent;
 			RingAdjustment = (float)totalAngle * ( overlap / 100.0f );
 			
 			DoAll();

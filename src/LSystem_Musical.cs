@@ -129,7 +129,7 @@ namespace LindenmayerTool
                 if (thisMatch.Captures.Count > 1)
                     parameter = (thisMatch.Captures[1].Value.Substring(1, thisMatch.Captures[1].Value.Length - 2)); // 1 char before / 1 char after [ and ]
 
-                char curToken = (char)token[0];
+                char curToken = token[0];
 
                 //Lookahead: Branches
                 if (Enum.IsDefined(typeof(LTurtle.Operation), (byte)curToken))
@@ -190,7 +190,7 @@ namespace LindenmayerTool
                             break;
                     }
                 }
-                else if (!LSystem.I().UserDefTokens.Contains((curToken).ToString()))
+                else if (!LSystem.I().UserDefTokens.Contains(curToken.ToString()))
                 {
                     Console.WriteLine("Found invalid turtle command: '" + curToken + "'.");
                     LSystem.I().UserDefTokens.Add(curToken.ToString());
